@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 
 namespace White_Monitor_1._0
 {
@@ -52,6 +53,12 @@ namespace White_Monitor_1._0
         private void Comb_StopBits_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             MainWindow.sbits = Comb_StopBits.SelectedIndex;
+        }
+
+        //受信表示のフォント
+        private void Comb_Font_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            parent.Text_ReceiveData.FontFamily = (FontFamily)Comb_Font.SelectedItem;
         }
     }
 }

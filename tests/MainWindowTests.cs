@@ -1,8 +1,11 @@
 using System;
+using System.Globalization;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Threading;
 using Xunit;
 using White_Monitor_1._0;
 
@@ -19,7 +22,7 @@ namespace SerialMonitor.Tests
             {
                 try { body(); }
                 catch (Exception e) { failure = e; }
-                finally { System.Windows.Threading.Dispatcher.CurrentDispatcher.InvokeShutdown(); }
+                finally { Dispatcher.CurrentDispatcher.InvokeShutdown(); }
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
@@ -105,6 +108,33 @@ namespace SerialMonitor.Tests
                 Click(main.Menu_WrapText, MenuItem.ClickEvent);
                 Assert.Equal(TextWrapping.Wrap, main.Text_ReceiveData.TextWrapping);
             });
+        }
+
+        [Fact]
+        public void OptionsFontChoice_SetsReceivedDataFont()
+        {
+            RunSta(() =>
+            {
+                var main = new MainWindow();
+                var options = OpenOptions(main);
+                // Lets the font list binding settle, as the window's own message loop would.
+                options.Dispatcher.Invoke(() => { }, DispatcherPriority.Background);
+
+                var family = (FontFamily)options.Comb_Font.Items[0];
+                options.Comb_Font.SelectedItem = family;
+                Assert.Same(family, main.Text_ReceiveData.FontFamily);
+                main.Close();
+            });
+        }
+
+        [Fact]
+        public void FontFamilyToNameConverter_GivesCultureNameElseSource()
+        {
+            var converter = new FontFamilyToNameConverter();
+            // Source keeps the case it was asked by; the family's own name comes from the font.
+            var family = new FontFamily("ARIAL");
+            Assert.Equal("Arial", converter.Convert(family, typeof(string), null, CultureInfo.GetCultureInfo("en-US")));
+            Assert.Equal("ARIAL", converter.Convert(family, typeof(string), null, CultureInfo.InvariantCulture));
         }
     }
 }
