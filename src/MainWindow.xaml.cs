@@ -113,8 +113,7 @@ namespace White_Monitor_1._0
         {
             if (toggleflag == 1)
             {
-                // With no port selected the toggle still flips to 0, so the next click goes down
-                // the disconnect path, finds no port and flips back.
+                // With no port selected the toggle stays at 1, so the next click connects again.
                 if (Comb_Port.SelectedValue != null)
                 {
                     string PortNames = Comb_Port.SelectedValue.ToString();
@@ -122,7 +121,6 @@ namespace White_Monitor_1._0
                     {
                         serialPort = new SerialPort();
                         serialPort.PortName = PortNames;
-                        serialPort.BaudRate = bps;
                         serialPort.DataBits = bits;
                         switch (pt)
                         {
@@ -168,6 +166,9 @@ namespace White_Monitor_1._0
 
                         try
                         {
+                            // Inside the try: bps is 0 until a rate is chosen, and the catch
+                            // reports that.
+                            serialPort.BaudRate = bps;
                             serialPort.Open();
                             Button_Connect.Content = "disconnect";
                             Menu_PauseDisplay.IsEnabled = true;
@@ -185,8 +186,8 @@ namespace White_Monitor_1._0
                             return;
                         }
                     }
+                    toggleflag = 0;
                 }
-                toggleflag = 0;
             }
             else
             {
