@@ -199,8 +199,8 @@ namespace White_Monitor_1._0
                         Button_Connect.Content = "connect";
                         Menu_PauseDisplay.IsEnabled = false;
                         pauseflag2 = 0;
-                        // Clearing the reference after Close also makes an in-flight DataReceived
-                        // callback skip its null check.
+                        // Clearing the reference after Close makes a DataReceived callback already
+                        // queued on the UI thread skip its read.
                         serialPort = null;
                         Menu_PauseDisplay.IsChecked = false;
                         BrushConverter converter = new BrushConverter();
@@ -266,7 +266,8 @@ namespace White_Monitor_1._0
                         // through the Dispatcher; Invoke blocks that thread until the UI has
                         // appended.
                         Text_ReceiveData.Dispatcher.Invoke(() => {
-                            if (pauseflag == 0)
+                            // serialPort is null here if disconnect ran while this call was queued.
+                            if (pauseflag == 0 && serialPort != null)
                             {
                                 // While paused nothing is read, so incoming bytes stay buffered in
                                 // the driver and appear after resume rather than being dropped.
