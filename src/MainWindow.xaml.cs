@@ -39,7 +39,7 @@ namespace White_Monitor_1._0
         /// </summary>
         private static int toggleflag = 1; //接続状態のフラグ
         private static int pauseflag = 0; //受信表示を一時停止状態のフラグ
-        private static int pauseflag2 = 0; //ポートに接続済みかどうか
+        private static int connectflag = 0; //ポートに接続済みかどうか
         private static int Autoflag = 1; //自動スクロール状態のフラグ
         private static int wrapflag = 0; //テキストの折り返し状態のフラグ
 
@@ -172,7 +172,7 @@ namespace White_Monitor_1._0
                             serialPort.Open();
                             Button_Connect.Content = "disconnect";
                             Menu_PauseDisplay.IsEnabled = true;
-                            pauseflag2 = 1;
+                            connectflag = 1;
                             Label_Receive.Opacity = 0;
                         }
                         catch(Exception ec)
@@ -198,7 +198,7 @@ namespace White_Monitor_1._0
                         serialPort.Close();
                         Button_Connect.Content = "connect";
                         Menu_PauseDisplay.IsEnabled = false;
-                        pauseflag2 = 0;
+                        connectflag = 0;
                         // Clearing the reference after Close makes a DataReceived callback already
                         // queued on the UI thread skip its read.
                         serialPort = null;
@@ -298,13 +298,13 @@ namespace White_Monitor_1._0
             }
             // The "Not connected" label shows only when the display is empty and no port is open;
             // clearing while connected leaves it hidden.
-            if (Text_ReceiveData.Text == "" && pauseflag2 == 0)
+            if (Text_ReceiveData.Text == "" && connectflag == 0)
             {
                 Label_Receive.Opacity = 1;
             }
             else
             {
-                if (Text_ReceiveData.Text != "" && pauseflag2 == 1) Label_Receive.Opacity = 0;
+                if (Text_ReceiveData.Text != "" && connectflag == 1) Label_Receive.Opacity = 0;
             }
         }
 
@@ -349,7 +349,7 @@ namespace White_Monitor_1._0
 
                 // Pausing only works while connected, matching the menu item that is enabled only
                 // then.
-                if (pauseflag2 == 1)
+                if (connectflag == 1)
                 { 
                  //ctrl + shift + A
                     if ((Keyboard.Modifiers & ModifierKeys.Shift) != 0 && e.Key == Key.A)
