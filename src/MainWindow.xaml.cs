@@ -116,11 +116,11 @@ namespace White_Monitor_1._0
                 // With no port selected the toggle stays at 1, so the next click connects again.
                 if (Comb_Port.SelectedValue != null)
                 {
-                    string PortNames = Comb_Port.SelectedValue.ToString();
+                    string portName = Comb_Port.SelectedValue.ToString();
                     if (serialPort == null)
                     {
                         serialPort = new SerialPort();
-                        serialPort.PortName = PortNames;
+                        serialPort.PortName = portName;
                         serialPort.DataBits = bits;
                         switch (pt)
                         {
